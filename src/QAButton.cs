@@ -4,7 +4,7 @@
  * which applies the group rule and then the visuals. When the button is on, SetState clears its
  * sibling buttons that share its GroupName. A held press, Ctrl-click or right-click raises
  * ButtonOptions instead. That path uses HoldTimer and the IgnoreMouseUp flag, so the release after
- * a hold does not also toggle.
+ * a hold, Ctrl-click or right-click does not also toggle.
  */
 using System;
 using System.ComponentModel;
@@ -349,11 +349,12 @@ namespace QAControls
         private void QAButton_MouseDown(object sender, MouseEventArgs e)
         {
             // Right-click always raises the options event at once; Ctrl-click does so only when
-            // the options indicator is enabled.
+            // the options indicator is enabled. Either way the release that follows skips the toggle.
             if ((OptionMenuIndicator && Control.ModifierKeys.HasFlag(Keys.Control)) || e.Button == MouseButtons.Right)
             {
                 HoldTimer.Stop();
                 this.onHoldEvent?.Invoke(this, e);
+                IgnoreMouseUp = true;
             }
             else
             {
