@@ -286,13 +286,14 @@ namespace QAControls
 
                 if(OneShot)
                 {
-                    // Blocks the UI thread for OneShotInterval ms with the on colour set. The
-                    // Refresh then paints, and the button falls back to ColorOff with _On still
-                    // true.
-                    System.Threading.Thread.Sleep(OneShotInterval);
+                    // Paints the on colour, blocks the UI thread for OneShotInterval ms, then
+                    // falls back to off, so the next click fires the one-shot again.
                     this.Refresh();
+                    System.Threading.Thread.Sleep(OneShotInterval);
+                    this.Text = TextWhenOff;
                     this.BackColor = ColorOff;
                     this.ForeColor = Color.Black;
+                    _On = false;
                 }
             }
             else

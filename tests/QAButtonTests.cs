@@ -97,6 +97,9 @@ namespace QAControls.Tests
             b.Press();
             Assert.True(DateTime.Now - started >= TimeSpan.FromMilliseconds(300));
             Assert.Equal((Color.Red, b.ColorOff, 1), (painted, b.BackColor, b.Pressed));
+            painted = Color.Empty;
+            b.Press();
+            Assert.Equal((Color.Red, false, "OFF", 2), (painted, b.On, b.Text, b.Pressed));
         }
 
         [Fact]
